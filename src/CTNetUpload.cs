@@ -68,11 +68,16 @@ namespace CTNetUpload {
 		// properties
 		public string BackPageNameVal {
 			get {
+				string strBackPage = Request.QueryString[cBackPageName];
+				Uri uriBackPage;
+				if(strBackPage == null || strBackPage.Length < 1 || !Uri.TryCreate(Request.Url, strBackPage, out uriBackPage)
+					|| uriBackPage.Authority != Request.Url.Authority)
+					return "";
 				string ImgFileName = "";
-				if(ImportSvcList.Visible && ImportSvcList.SelectedIndex > -1)
-					ImgFileName = "&="+ Path.GetFileNameWithoutExtension(ImportSvcList.Items[ImportSvcList.SelectedIndex].Value);
+				if(ImportSvcList.Visible && ImportSvcList.SelectedIndex > -1 && ImportSvcList.Items.Count > 0)
+					ImgFileName = "&" + cLastSvcName + "="+ Path.GetFileNameWithoutExtension(ImportSvcList.Items[ImportSvcList.SelectedIndex].Value);
 				
-				return Request.QueryString[cBackPageName] + "?" + cShowImportedFilesName +"="+ ViewState[cShowImportedFilesName] + ImgFileName;
+				return strBackPage + "?" + cShowImportedFilesName +"="+ ViewState[cShowImportedFilesName] + ImgFileName;
 			}
 		}
 
@@ -209,11 +214,10 @@ namespace CTNetUpload {
 		private void WriteToFile(String strPath, ref Byte[] Buffer) {
 
 			// Create a file
-			FileStream newFile = new FileStream(strPath, FileMode.Create);
-			// Write data to the file
-			newFile.Write(Buffer, 0, Buffer.Length);
-			// Close file
-			newFile.Close();
+			using(FileStream newFile = new FileStream(strPath, FileMode.Create)) {
+				// Write data to the file
+				newFile.Write(Buffer, 0, Buffer.Length);
+			}
 		}
 
 		private void SaveOneFile(HtmlInputFile filMyFile) {
@@ -256,7 +260,7 @@ namespace CTNetUpload {
 						Directory.CreateDirectory(strDestPath); 
 
 					// make directories
-					if(ImportSvcList.Visible) {
+					if(ImportSvcList.Visible && ImportSvcList.Items.Count > 0) {
 						IDISpecName = Path.GetFileNameWithoutExtension(ImportSvcList.Items[ImportSvcList.SelectedIndex].Value);
 						strDestPath = strDestPath + IDISpecName +"\\" ;
 						if(!(Directory.Exists(strDestPath)))

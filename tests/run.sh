@@ -54,15 +54,16 @@ check "private box disabled" has 'disabled="disabled"'
 dest=data/CTWebScripts/Upload/beta/alice
 answer=$(post "ShowIntfFilesList=true&UID=alice&CurrImportSvcIndexStr=1&BackPageName=Done.aspx&ShowImportedFiles=yes" \
 	-F ImportSvcList=beta.idi -F PrivateDownLoad=on -F filMyFile1=@a.bin -F filMyFile2=@b.txt -F 'filMyFile3=;filename=')
-check "redirect to the back page" test "$answer" = "302 http://127.0.0.1:$port/Done.aspx?ShowImportedFiles=yes&=beta"
+check "redirect to the back page" test "$answer" = "302 http://127.0.0.1:$port/Done.aspx?ShowImportedFiles=yes&LastSvcName=beta"
 check "only the two files written" test "$(written)" = "$dest/a.bin $dest/b.txt "
 check "files stored byte for byte" cmp -s a.bin $dest/a.bin
 check "second file stored byte for byte" cmp -s b.txt $dest/b.txt
 rm -rf data/CTWebScripts/Upload
 
-# 3. FileDest, private box off, no list
-post "FileDest=Import&UID=bob&BackPageName=Done.aspx" -F filMyFile1=@b.txt > /dev/null
+# 3. FileDest, private box off, no list, no back page
+answer=$(post "FileDest=Import&UID=bob" -F filMyFile1=@b.txt)
 check "file stored directly in FileDest" test "$(written)" = "data/CTWebScripts/Import/b.txt "
+check "no redirect without a back page" test "$answer" = "200 "
 rm -rf data/CTWebScripts/Import
 
 # 4. FileDest climbing out of CTWebScripts
