@@ -73,11 +73,11 @@ namespace CTNetUpload {
 				if(strBackPage == null || strBackPage.Length < 1 || !Uri.TryCreate(Request.Url, strBackPage, out uriBackPage)
 					|| uriBackPage.Authority != Request.Url.Authority)
 					return "";
-				string ImgFileName = "";
+				string strLastSvcName = "";
 				if(ImportSvcList.Visible && ImportSvcList.SelectedIndex > -1 && ImportSvcList.Items.Count > 0)
-					ImgFileName = "&" + cLastSvcName + "="+ Path.GetFileNameWithoutExtension(ImportSvcList.Items[ImportSvcList.SelectedIndex].Value);
+					strLastSvcName = "&" + cLastSvcName + "="+ Path.GetFileNameWithoutExtension(ImportSvcList.Items[ImportSvcList.SelectedIndex].Value);
 				
-				return strBackPage + "?" + cShowImportedFilesName +"="+ ViewState[cShowImportedFilesName] + ImgFileName;
+				return strBackPage + "?" + cShowImportedFilesName +"="+ ViewState[cShowImportedFilesName] + strLastSvcName;
 			}
 		}
 
